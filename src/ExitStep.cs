@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ExitStep : Token {
+
+	static public TokenMgr<ExitStep> Manager = null;
+
+	/// <summary>
+	/// Requires FieldManager.Awake to have created Manager first.
+	/// </summary>
+	static public ExitStep Create(float posX, float posY) {
+		ExitStep s = Manager.Launch (posX, posY);
+		return s;
+	}
+}
