@@ -30,6 +30,7 @@ public class Title : MonoBehaviour {
 		Screen.FadeOut (1.0f);
 		yield return new WaitForSeconds (1.0f);
 		SceneManager.LoadScene ("Game");
+		Screen.FadeIn (1.0f);
 	}
 
 

@@ -122,6 +122,7 @@ public class Unit : Token {
 		// Raises HP to at least 1 before activation, so a unit at 0 HP comes back with 1.
 		HP = Mathf.Max(1, HP);
 		transform.position = new Vector2(px, py);
+		prevMovePos = transform.position;
 		Condition = uCondition.Nomal;
 		gameObject.SetActive(true);
 	}

@@ -59,6 +59,7 @@ public class UnitManager {
 		// An unknown name throws KeyNotFoundException.
 		Unit unit = (Unit)(GameObject.Instantiate(unitPrefabs[name], new Vector2(px, py), Quaternion.identity) as Unit);
 		unit.Party = party;
+		unit.HP = unit.MaxHP;
 		// This strips the "(Clone)" suffix so name lookups match the prefab name. A name without
 		// "(" gives index -1 and Substring throws.
 		int index = unit.gameObject.name.IndexOf("(");
