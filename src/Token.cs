@@ -10,7 +10,7 @@ public class Token : MonoBehaviour {
 	/// </summary>
 	public Vector2 Velocity;
 
-	public SpriteRenderer Renderer {
+	SpriteRenderer Renderer {
 		get { return GetComponent<SpriteRenderer> (); }
 	}
 
