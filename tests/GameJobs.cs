@@ -112,7 +112,11 @@ public class GameJobs {
 	public void J6_Stepping_toward_an_enemy_attacks_it_until_it_blinks_and_is_gone() {
 		Unit player = Play.Game ();
 		Unit enemy = Play.Enemy ("ハッター", 1, 0);
-		Play.Arrow ("Horizontal", 1);
+		Host.Hold ("Horizontal", 1);
+		Host.Run (0.15f);
+		Assert.Equal (new Vector2 (1, 0), Play.At (GameObject.Find ("Effect 打撃").transform));
+		Host.Idle ();
+		Assert.Null (GameObject.Find ("Effect 打撃"));
 		Assert.Equal (Vector2.zero, Play.At (player));
 		Assert.Equal (2, enemy.HP);
 		Play.Arrow ("Horizontal", 1);
