@@ -38,12 +38,10 @@ namespace UnityEngine {
 		public static List<string> Sounds { get { return Engine.sounds; } }
 		public static string BGM {
 			get {
-				AudioSource playing = Live<AudioSource>().FirstOrDefault(a => a.loop && a.isPlaying);
+				AudioSource playing = Object.FindObjectsOfType<AudioSource>().FirstOrDefault(a => a.loop && a.isPlaying);
 				return playing == null ? null : playing.clip.name;
 			}
 		}
-
-		static IEnumerable<T> Live<T>() where T : Object { return Object.FindObjectsOfType<T>(); }
 
 		public static void Start(string scene) { Engine.Load(scene); }
 		public static void Reset() { Engine.Reset(); }
@@ -74,7 +72,7 @@ namespace UnityEngine {
 		}
 
 		public static bool Click(string buttonName) {
-			Button button = Live<Button>().FirstOrDefault(b => b.enabled && b.name == buttonName);
+			Button button = Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.enabled && b.name == buttonName);
 			if (button == null) { return false; }
 			button.onClick.Invoke();
 			return true;
@@ -89,7 +87,7 @@ namespace UnityEngine {
 			Engine.sounds.Clear();
 
 			Dictionary<(int, int), SpriteRenderer> cells = new Dictionary<(int, int), SpriteRenderer>();
-			foreach (SpriteRenderer r in Live<SpriteRenderer>()) {
+			foreach (SpriteRenderer r in Object.FindObjectsOfType<SpriteRenderer>()) {
 				if (r.sprite == null) { continue; }
 				Vector3 p = r.transform.position;
 				(int, int) cell = ((int)Math.Round(p.x), (int)Math.Round(p.y));
@@ -111,7 +109,7 @@ namespace UnityEngine {
 				screen.AppendLine("    x from " + minX + "; " + string.Join(" ", shown));
 			}
 
-			foreach (Canvas canvas in Live<Canvas>().Where(c => c.transform.parent == null || c.transform.parent.gameObject.GetComponent<Canvas>() == null).OrderBy(c => c.sortingOrder)) {
+			foreach (Canvas canvas in Object.FindObjectsOfType<Canvas>().Where(c => c.transform.parent == null || c.transform.parent.gameObject.GetComponent<Canvas>() == null).OrderBy(c => c.sortingOrder)) {
 				Draw(canvas.gameObject, screen);
 			}
 			return screen.ToString();
