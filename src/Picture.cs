@@ -101,7 +101,7 @@ public class Picture : MonoBehaviour
             Debug.Log("image.txtは見つからなかったので読みませんでした。");
             return;
         }
-        string[] line = file.text.Split(new string[] { System.Environment.NewLine },
+        string[] line = file.text.Split(new char[] { '\r', '\n' },
                                         System.StringSplitOptions.RemoveEmptyEntries);
         //最終行まで繰り返し
         foreach (var text in line)
@@ -110,8 +110,8 @@ public class Picture : MonoBehaviour
             if (string.IsNullOrEmpty(text) || text.StartsWith("//") || text.StartsWith("#")) { continue; }
             string[] readArray = text.Split(',');
             string key = readArray[0].Trim();
-            // Trim also drops a trailing '\r' when the file uses \r\n and Environment.NewLine is
-            // \n. Each line must contain a comma; fields after the second are ignored.
+            // Lines end in \r\n, \n or \r alike. Each line must contain a comma; fields after the
+            // second are ignored.
             string path = readArray[1].Trim();
             //すでに同じ名前のデータが登録されている場合はそれを破棄して登録する
             if (ImageData.ContainsKey(key))
@@ -427,6 +427,10 @@ public class Picture : MonoBehaviour
     }
     private IEnumerator _ShakeAnimation(_Sprite sprite, float time = 1f)
     {
+        // A shake already running keeps the image; a second one would take its jittered position
+        // and enlarged size as the ones to restore.
+        if (sprite.Shaking) { yield break; }
+        sprite.Shaking = true;
         float mx = sprite.Rect.localPosition.x;
         float my = sprite.Rect.localPosition.y;
         float sx = sprite.Rect.sizeDelta.x;
@@ -447,6 +451,7 @@ public class Picture : MonoBehaviour
         }
         sprite.Rect.localPosition = new Vector2(mx, my);
         sprite.Rect.sizeDelta = new Vector2(sx, sy);
+        sprite.Shaking = false;
     }
 
     /// <summary>
@@ -458,6 +463,7 @@ public class Picture : MonoBehaviour
         public GameObject Obj = null;
         public RectTransform Rect = null;
         public Image Img = null;
+        public bool Shaking = false;
 
         /// <summary>
         /// Expects obj to already carry a RectTransform and an Image; GetInstance adds both before

@@ -10,7 +10,7 @@ public class Terrain2D {
 	private const int TERRAIN_LAYER = 30;
 	private const int BLOCK_TERRAIN_LAYER = 31;
 	/// <summary>
-	/// The pool size is fixed. If every tile is in use, _GetSpriteNum returns -1.
+	/// The pool size is fixed. If every tile is in use, _GetSpriteNum returns -1 and Create places nothing.
 	/// </summary>
 	private const int MAX_TILE_NUM = 512;
 	private List <Tile> TileList = new List<Tile>();
@@ -63,7 +63,7 @@ public class Terrain2D {
 		}
 
 		//リストで読み込んだものをしまう
-		string[] text = txt.text.Split (new string[]{System.Environment.NewLine}, System.StringSplitOptions.RemoveEmptyEntries);
+		string[] text = txt.text.Split (new char[]{'\r', '\n'}, System.StringSplitOptions.RemoveEmptyEntries);
 
 		for(int i=0 ; i< text.Length ; i++) {
 			string str = text [i];
@@ -129,6 +129,7 @@ public class Terrain2D {
 	void _Create(int id, string chip, float px, float py, int layer = 1) {
 
 		int i = _GetSpriteNum(); //空いているスプライトを探す
+		if (i < 0) { return; }
 		
 		Sprite sp = Bitmap.GetSprite (chip);//どれを使うか
 

@@ -58,6 +58,7 @@ public class Unit : Token {
 	
 	//移動中を判定するフラグ
 	[HideInInspector] public bool isMoving = false;
+	IEnumerator moveRoutine; // 実行中の移動コルーチン
 	public static bool isTakeDownning = false;
 	public static bool isFighting = false;
 
@@ -328,14 +329,14 @@ public class Unit : Token {
 			// is not moved there.
 			if (!isMoving)
 			{
-				StartCoroutine(MoveAnimation(px, py, 0.2f));
+				StartCoroutine(moveRoutine = MoveAnimation(px, py, 0.2f));
 			}
 		}
 		else
 		{
 			if (isMoving)
 			{
-				StopCoroutine(MoveAnimation(px, py, 0.2f));
+				StopCoroutine(moveRoutine);
 				isMoving = false;
 			}
 			transform.position = new Vector2(px, py);

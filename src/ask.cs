@@ -135,11 +135,11 @@ public class Ask : MonoBehaviour
         // 位置ずらし
         float _offsetY = -50 + (50 * _count);
 
-        // Buttons are stacked 50 apart from _offsetY downward; with 3 options _offsetY is 100,
-        // giving y = 100, 50, 0.
-        for (var i = 0; i < _count; i++)
+        // The shown buttons are stacked 50 apart from _offsetY downward; with 3 options _offsetY is
+        // 100, giving y = 100, 50, 0.
+        for (int i = 0, n = 0; i < NUM_BUTTON - 1; i++)
         {
-            this.ButtonList[i].Rect.localPosition = new Vector2(0, _offsetY - (i * 50));
+            if (args[i + 1] != string.Empty) { this.ButtonList[i].Rect.localPosition = new Vector2(0, _offsetY - (n++ * 50)); }
         }
 
         this.enabled = true;
@@ -158,6 +158,7 @@ public class Ask : MonoBehaviour
         this.confirmText.text = args[1];
 
         this.confirmWindow.SetActive(true);
+        this.enabled = true;
     }
 
     #endregion

@@ -13,7 +13,7 @@ public class CallJobs {
 	[Fact]
 	public void J12_Picture_paints_changes_layers_moves_shakes_and_clears() {
 		Play.Start ("Main");
-		Picture.Paint ("Cat_img", "img_animal", 54, 98);
+		Play.WithData ("\r\n\r\n", () => Picture.Paint ("Cat_img", "img_animal", 54, 98));
 		RectTransform cat = Slot ("Cat_img");
 		Assert.Equal ("img_animal", cat.GetComponent<Image> ().sprite.name);
 		Assert.Equal (new Vector2 (64, 48), cat.sizeDelta);
@@ -43,6 +43,7 @@ public class CallJobs {
 		Host.Step ();
 		Assert.Equal (new Vector2 (11, 22), cat.sizeDelta);
 		Assert.NotEqual (new Vector2 (70, 40), (Vector2)cat.localPosition);
+		Picture.Shake ("Cat_img", 0.5f);
 		Host.Idle ();
 		Assert.Equal (new Vector2 (70, 40), (Vector2)cat.localPosition);
 		Assert.Equal (new Vector2 (10, 20), cat.sizeDelta);
@@ -99,9 +100,12 @@ public class CallJobs {
 
 		Ask.Confirm (new[] { "", "セーブしますか？", "はい", "いいえ" });
 		Assert.Equal ("セーブしますか？", Play.Text ("ConfirmText"));
+		Assert.True (Ask.singleton.enabled);
 		Host.Click ("Yes");
 		Assert.Equal (1, SRF.SELECT);
 		Assert.Null (GameObject.Find ("ConfirmWindow"));
+		Host.Idle ();
+		Assert.False (Ask.singleton.enabled);
 		Ask.Confirm (new[] { "", "やめますか？", "はい", "いいえ" });
 		Assert.Equal ("いいえ", GameObject.Find ("No").transform.Find ("Text").GetComponent<Text> ().text);
 		Host.Click ("No");
@@ -119,7 +123,9 @@ public class CallJobs {
 		Assert.Equal (new Vector2 (2, 3), Play.At (hatter));
 		Assert.Equal (2, UnitManager.unitList.Count);
 
+		UnitManager.Move ("ハッター", 3, 3);
 		UnitManager.Move ("ハッター", 4, 3, false);
+		Host.Idle ();
 		Assert.Equal (new Vector2 (4, 3), Play.At (hatter));
 		UnitManager.Escape ("ハッター");
 		Assert.Equal (0, UnitManager.CountActive (Unit.uParty.Enemy));
@@ -155,7 +161,7 @@ public class CallJobs {
 	[Fact]
 	public void J16_Terrain2D_places_tiles_from_its_data_and_answers_what_lies_at_a_point() {
 		Play.Start ("Title");
-		Terrain2D.Create (0, "plain_6", 2, 3);
+		Play.WithData ("\r\n\r\n", () => Terrain2D.Create (0, "plain_6", 2, 3));
 		Terrain2D.Create (1, "forest_10", 4, 4);
 		Tile floor = Terrain2D.GetTile (2, 3);
 		Assert.Equal (new object[] { 0, "平地", "陸", "plain_6", 1, 0, 0 }, new object[] { floor.ID, floor.Name, floor.Type, floor.Chip, floor.Cost, floor.DEF, floor.AGI });
@@ -167,6 +173,10 @@ public class CallJobs {
 
 		Terrain2D.Create (1, "plain_6", 2, 3);
 		Assert.Equal ("×", Terrain2D.GetTileType (2, 3));
+		// The pool holds 512 tiles; one more is not placed and leaves the tile under it.
+		for (int i = 3; i < 512; i++) { Terrain2D.Create (0, "plain_6", 10 + i % 30, i / 30); }
+		Terrain2D.Create (0, "plain_6", 4, 4);
+		Assert.Equal ("×", Terrain2D.GetTileType (4, 4));
 		Terrain2D.ClearAll ();
 		Assert.Null (Terrain2D.GetTile (4, 4));
 		Assert.Null (Terrain2D.GetTileName (2, 3));

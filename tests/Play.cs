@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -62,6 +63,18 @@ static class Play {
 
 	public static Image Fade() {
 		return GameObject.Find ("HideScreen").GetComponent<Image> ();
+	}
+
+	// Runs act with the data files beside the built program rewritten to other line endings, then puts them back.
+	public static void WithData(string newline, Action act) {
+		string[] files = Directory.GetFiles (Path.Combine (AppContext.BaseDirectory, "Resources", "Data"));
+		string[] texts = files.Select (File.ReadAllText).ToArray ();
+		try {
+			for (int i = 0; i < files.Length; i++) { File.WriteAllText (files [i], texts [i].Replace ("\n", newline)); }
+			act ();
+		} finally {
+			for (int i = 0; i < files.Length; i++) { File.WriteAllText (files [i], texts [i]); }
+		}
 	}
 
 	public static Vector2 At(Component c) {
