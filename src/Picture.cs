@@ -346,6 +346,8 @@ public class Picture : MonoBehaviour
         {
             if (SpriteList[i].Obj.name == name)
             {
+                // A move animation still running would set its own target over this position.
+                if (SpriteList[i].Moving != null) { StopCoroutine(SpriteList[i].Moving); }
                 SpriteList[i].Obj.transform.localPosition = new Vector2(px, py);
                 break;
             }
@@ -369,7 +371,7 @@ public class Picture : MonoBehaviour
         {
             if (SpriteList[i].Obj.name == name)
             {
-                StartCoroutine(_MoveAnimation(SpriteList[i], px, py, time));
+                StartCoroutine(SpriteList[i].Moving = _MoveAnimation(SpriteList[i], px, py, time));
                 break;
             }
         }
@@ -464,6 +466,7 @@ public class Picture : MonoBehaviour
         public RectTransform Rect = null;
         public Image Img = null;
         public bool Shaking = false;
+        public IEnumerator Moving = null;
 
         /// <summary>
         /// Expects obj to already carry a RectTransform and an Image; GetInstance adds both before
