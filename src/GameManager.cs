@@ -255,9 +255,9 @@ public class GameManager : MonoBehaviour {
 	}
 
 	static public void GotoNextStage() {
-		singleton._GotoNextState ();
+		singleton._GotoNextStage ();
 	}
-	void _GotoNextState() {
+	void _GotoNextStage() {
 		Sound.PlaySE("kaidan");
 		Screen.FadeOut (0.5f);
 		StartCoroutine (NextSceneLoading ("Game"));
