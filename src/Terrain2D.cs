@@ -195,11 +195,11 @@ public class Terrain2D {
 	}
 
 	public static string GetTileName(float px, float py) {
-		return GetInstance()._GetTileNmae (px, py);
+		return GetInstance()._GetTileName (px, py);
 	}
 	
 	//地形の名前を対応させる
-	string _GetTileNmae(float px, float py) {
+	string _GetTileName(float px, float py) {
 		int layermask = (1 << TERRAIN_LAYER | 1 << BLOCK_TERRAIN_LAYER);
 
 		Vector2 vector = new Vector2(px, py);
