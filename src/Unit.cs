@@ -252,7 +252,7 @@ public class Unit : Token {
 	//戦闘開始か調べる
 	bool ContactEventCheck(float px, float py)
 	{
-		GameObject hitObj = SeachBlockObj(px, py);		
+		GameObject hitObj = SearchBlockObj(px, py);		
 		if (hitObj != null)
 		{
 			Unit target = hitObj.GetComponent<Unit>();
@@ -268,7 +268,7 @@ public class Unit : Token {
 		return false;
 	}	
 
-	GameObject SeachBlockObj(float px, float py) {
+	GameObject SearchBlockObj(float px, float py) {
 		Vector2 p2 = new Vector2(px, py);
 		int layermask = 1 << LayerMask.NameToLayer("blockingLayer");
 		RaycastHit2D a = Physics2D.BoxCast(p2, new Vector2(0.2f, 0.2f), 0, Vector2.zero, 0, layermask);
@@ -291,7 +291,7 @@ public class Unit : Token {
 
 	bool isAbleMove(float px, float py)
 	{
-		GameObject hitObj = SeachBlockObj(px, py);
+		GameObject hitObj = SearchBlockObj(px, py);
 		if (hitObj != null) { 
 			return false;
 		}
