@@ -80,7 +80,7 @@ public class GameManager : MonoBehaviour {
 	void Update() {
 		// Input is ignored while a fight or take-down animation is running.
 		if(Unit.isFighting) {return;	}
-		if(Unit.isTakeDownning) {return;}
+		if(Unit.isTakingDown) {return;}
 		if (playerUnit.Condition == Unit.uCondition.Dead) {
 			GameOver ();
 			return;
@@ -180,7 +180,7 @@ public class GameManager : MonoBehaviour {
 				if (enemy.Party != Unit.uParty.Enemy || enemy.isAlive != true || enemy.Action <= 0) continue;
 				
 				// Each enemy waits for the previous fight or take-down to finish before it acts.
-				while (Unit.isFighting || Unit.isTakeDownning){
+				while (Unit.isFighting || Unit.isTakingDown){
 					yield return null;
 				}
 				enemy.EnemyMove (playerUnit);
@@ -192,7 +192,7 @@ public class GameManager : MonoBehaviour {
 			foreach(Unit enemy in UnitManager.unitList){
 				if (enemy.Party != Unit.uParty.Enemy || enemy.isAlive != true || enemy.Action <= 0) continue;
 				
-				while (Unit.isFighting || Unit.isTakeDownning){
+				while (Unit.isFighting || Unit.isTakingDown){
 					yield return null;
 				}
 				enemy.EnemyAttack (playerUnit);

@@ -59,7 +59,7 @@ public class Unit : Token {
 	//移動中を判定するフラグ
 	[HideInInspector] public bool isMoving = false;
 	IEnumerator moveRoutine; // 実行中の移動コルーチン
-	public static bool isTakeDownning = false;
+	public static bool isTakingDown = false;
 	public static bool isFighting = false;
 
 	void Start()
@@ -140,7 +140,7 @@ public class Unit : Token {
 	{
 		// While this static flag is set, every unit's MovePlayer refuses to act until the fade
 		// finishes.
-		isTakeDownning = true;
+		isTakingDown = true;
 		this.enabled = false;
 		BoxColliderEnabled = false;
 		yield return new WaitForSeconds(0.4f);
@@ -171,7 +171,7 @@ public class Unit : Token {
 		SetActive(false);
 		this.enabled = true;
 		BoxColliderEnabled = true;
-		isTakeDownning = false;
+		isTakingDown = false;
 	}
 	public bool isAlive
 	{
@@ -208,7 +208,7 @@ public class Unit : Token {
         {
 			return false;
 		}
-        if (isTakeDownning)
+        if (isTakingDown)
         {
             return false;
         }
