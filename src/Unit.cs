@@ -423,11 +423,11 @@ public class Unit : Token {
 			RaycastHit2D c = Physics2D.BoxCast(s, new Vector2(0.98f, 0.98f), 0, Vector2.zero, 0, layermask);
 			if (c.transform != null)
 			{
-				Unit item = c.transform.gameObject.GetComponent<Unit>();
-				if (item != null) {
+				Unit hitUnit = c.transform.gameObject.GetComponent<Unit>();
+				if (hitUnit != null) {
 					//当たりがUnitだったら…
-					Debug.Log(item);
-					StartCoroutine(AttackAnimation(item, 10));
+					Debug.Log(hitUnit);
+					StartCoroutine(AttackAnimation(hitUnit, 10));
 				}
 				// The first blocker stops the scan even if it is not a unit, so walls shield the
 				// units behind them.
