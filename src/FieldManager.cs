@@ -128,7 +128,7 @@ public class FieldManager : MonoBehaviour {
 			Vector3 position = _RandomPosition();
 
 			// Range(0,3) yields 0, 1 or 2, so about one enemy in three is the first kind.
-			if ((int)Random.Range (0, 3) == 0) {
+			if (Random.Range (0, 3) == 0) {
 				UnitManager.Create (Unit.uParty.Enemy, "いたずらうさぎ", position.x, position.y);
 			} else {
 				UnitManager.Create (Unit.uParty.Enemy, "ハッター", position.x, position.y);

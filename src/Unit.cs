@@ -42,13 +42,13 @@ public class Unit : Token {
 	/// Stats grow by half the base per level, using integer division. Base 10 at Level 3 gives 10 +
 	/// 30/2 = 25, and at Level 1 gives 10 + 5 = 15.
 	/// </summary>
-	public int MaxHP { get { return m_HP + (int)(m_HP * Level / 2); } }
-	public int MaxMP { get { return m_MP + (int)(m_MP * Level / 2); } }
-	public int ATK { get { return m_ATK + (int)(m_ATK * Level / 2); } }
-	public int DEF { get { return m_DEF + (int)(m_DEF * Level / 2); } }
-	public int TEC { get { return m_TEC + (int)(m_TEC * Level / 2); } }
-	public int SPD { get { return m_SPD + (int)(m_SPD * Level / 2); } }
-	public int LUC { get { return m_LUC + (int)(m_LUC * Level / 2); } }
+	public int MaxHP { get { return m_HP + m_HP * Level / 2; } }
+	public int MaxMP { get { return m_MP + m_MP * Level / 2; } }
+	public int ATK { get { return m_ATK + m_ATK * Level / 2; } }
+	public int DEF { get { return m_DEF + m_DEF * Level / 2; } }
+	public int TEC { get { return m_TEC + m_TEC * Level / 2; } }
+	public int SPD { get { return m_SPD + m_SPD * Level / 2; } }
+	public int LUC { get { return m_LUC + m_LUC * Level / 2; } }
 
 	float _gravity;			// 重力加速度
 	float _groundY;				// 着地時のY座標
@@ -65,7 +65,7 @@ public class Unit : Token {
 	void Start()
 	{
 		UnitManager.AddUnitList(this);
-		prevMovePos = (Vector2)transform.position;
+		prevMovePos = transform.position;
 	}
 	public void Finish(int num = 1)
 	{
@@ -377,7 +377,7 @@ public class Unit : Token {
 		{
 			return false;
 		}
-		Vector2 s = (Vector2)(this.transform.position);
+		Vector2 s = this.transform.position;
 		Vector2 e = target.prevMovePos;
 		int range = 1; //攻撃可能範囲
 		float dx = Mathf.Abs(s.x-e.x);
@@ -401,7 +401,7 @@ public class Unit : Token {
 			return;
 		}
 		Vector3 s = transform.position;
-		Vector3 e = (Vector3)target.prevMovePos;
+		Vector3 e = target.prevMovePos;
 		
 		//方向 ステップ数
 		Vector3 angle = e - s; 

@@ -57,7 +57,7 @@ public class UnitManager {
 	public static Unit Create(Unit.uParty party, string name, float px, float py) { return GetInstance()._Create(party, name, px, py); }
 	Unit _Create(Unit.uParty party, string name, float px, float py) { 
 		// An unknown name throws KeyNotFoundException.
-		Unit unit = (Unit)(GameObject.Instantiate(unitPrefabs[name], new Vector2(px, py), Quaternion.identity) as Unit);
+		Unit unit = GameObject.Instantiate(unitPrefabs[name], new Vector2(px, py), Quaternion.identity);
 		unit.Party = party;
 		unit.HP = unit.MaxHP;
 		// This strips the "(Clone)" suffix so name lookups match the prefab name. A name without

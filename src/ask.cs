@@ -85,7 +85,7 @@ public class Ask : MonoBehaviour
 
             for (var i = 0; i < NUM_BUTTON; i++)
             {
-                var btn = Instantiate(this.askButtonPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                var btn = Instantiate(this.askButtonPrefab, Vector3.zero, Quaternion.identity);
 
                 // 親子付ける
                 btn.transform.SetParent (this.askButtonFolder.transform, false);
