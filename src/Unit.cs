@@ -463,7 +463,7 @@ public class Unit : Token {
 		transform.position = new Vector2(mx, my);
 
 		//攻撃判定
-		bool ishit = (Random.Range(0, 16) > 0) ? true : false;
+		bool ishit = Random.Range(0, 16) > 0;
 		if (ishit)
 		{
 			Effect.Play("打撃", target.X, target.Y, 1, 0);
