@@ -8,7 +8,6 @@ public class ExitStep : Token {
 	/// Requires FieldManager.Awake to have created Manager first.
 	/// </summary>
 	static public ExitStep Create(float posX, float posY) {
-		ExitStep s = Manager.Launch (posX, posY);
-		return s;
+		return Manager.Launch (posX, posY);
 	}
 }

@@ -94,8 +94,6 @@ public class FieldManager : MonoBehaviour {
 
 	//壁をランダムに生成
 	void _GenerateWall() {
-		string[] tileArray = new string[]{"forest_10", "plaintree_3", "plaintree_5"};
-
 		//壁の生成数
 		int objectCount = Random.Range(wallCount.minimum, wallCount.maximum);
 		

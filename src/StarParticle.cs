@@ -11,9 +11,7 @@ public class StarParticle : Token {
         {
             Manager = new TokenMgr<StarParticle>("Effect/StarParticle", 256);
         }
-        var v = StarParticle.Manager.Launch(posX, posY, dir, speed);
-
-        return v;
+        return StarParticle.Manager.Launch(posX, posY, dir, speed);
     }
 
     void Update() {
