@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J12 to J19: the public calls that the game itself doesn't make, made as another part of the game would.
+// The public calls that the game itself doesn't make, made as another part of the game would.
 public class CallJobs {
 	static RectTransform Slot(string name) {
 		GameObject go = GameObject.Find (name);
@@ -11,7 +11,7 @@ public class CallJobs {
 	}
 
 	[Fact]
-	public void J12_Picture_paints_changes_layers_moves_shakes_and_clears() {
+	public void Picture_paints_changes_layers_moves_shakes_and_clears() {
 		Play.Start ("Main");
 		Play.WithData ("\r\n\r\n", () => Picture.Paint ("Cat_img", "img_animal", 54, 98));
 		RectTransform cat = Slot ("Cat_img");
@@ -53,7 +53,7 @@ public class CallJobs {
 	}
 
 	[Fact]
-	public void J13_Screen_hides_shows_and_fades_in_black_and_white() {
+	public void Screen_hides_shows_and_fades_in_black_and_white() {
 		Play.Start ("Credit");
 		Screen.Hide (1, 0, 0, 0.5f);
 		Assert.True (Play.Fade ().enabled);
@@ -84,7 +84,7 @@ public class CallJobs {
 	}
 
 	[Fact]
-	public void J14_Ask_stacks_a_button_per_option_and_a_click_sets_SELECT() {
+	public void Ask_stacks_a_button_per_option_and_a_click_sets_SELECT() {
 		Play.Game ();
 		Ask.Exec (new[] { "", "たたかう", "にげる", "ようすをみる", "" });
 		RectTransform[] shown = new[] { "1", "2", "3" }.Select (Slot).ToArray ();
@@ -114,7 +114,7 @@ public class CallJobs {
 	}
 
 	[Fact]
-	public void J15_UnitManager_creates_moves_escapes_launches_and_removes_units_with_level_scaled_stats() {
+	public void UnitManager_creates_moves_escapes_launches_and_removes_units_with_level_scaled_stats() {
 		Play.Start ("Title");
 		Unit hatter = UnitManager.Create (Unit.uParty.Enemy, "ハッター", 2, 3);
 		Unit alice = UnitManager.Create (Unit.uParty.Ally, "ありす", 0, 0);
@@ -160,7 +160,7 @@ public class CallJobs {
 	}
 
 	[Fact]
-	public void J16_Terrain2D_places_tiles_from_its_data_and_answers_what_lies_at_a_point() {
+	public void Terrain2D_places_tiles_from_its_data_and_answers_what_lies_at_a_point() {
 		Play.Start ("Title");
 		Play.WithData ("\r\n\r\n", () => Terrain2D.Create (0, "plain_6", 2, 3));
 		Terrain2D.Create (1, "forest_10", 4, 4);
@@ -187,7 +187,7 @@ public class CallJobs {
 	}
 
 	[Fact]
-	public void J17_Wall_DamageWall_shows_the_damage_and_hides_the_wall_at_0_HP() {
+	public void Wall_DamageWall_shows_the_damage_and_hides_the_wall_at_0_HP() {
 		Play.Game ();
 		Wall wall = Wall.Create (3, 3);
 		wall.DamageWall (1);
@@ -199,7 +199,7 @@ public class CallJobs {
 	}
 
 	[Fact]
-	public void J18_StarParticle_shrinks_spins_slows_and_goes_back_to_its_pool() {
+	public void StarParticle_shrinks_spins_slows_and_goes_back_to_its_pool() {
 		Play.Start ("Title");
 		StarParticle star = StarParticle.Create (1, 2, 90, 6);
 		Host.Step (3);
@@ -218,7 +218,7 @@ public class CallJobs {
 	}
 
 	[Fact]
-	public void J19_PilotData_finds_its_image_under_Bitmap_pilot() {
+	public void PilotData_finds_its_image_under_Bitmap_pilot() {
 		PilotData alice = new PilotData ("alice", "ありす", "alice_face");
 		Assert.Equal (new[] { "alice", "ありす", "Bitmap/pilot/alice_face", "alice_face" }, new[] { alice.Key, alice.Name, alice.ImagePath, alice.Spr.name });
 		Assert.Equal ("face_1", new PilotData ("alice", "ありす", "faces", "face_1").Spr.name);

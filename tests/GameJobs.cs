@@ -5,10 +5,10 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// J1 to J11: the game as it is played, from the scenes of example/.
+// The game as it is played, from the scenes of example/.
 public class GameJobs {
 	[Fact]
-	public void J1_Boot_climbs_the_bar_while_Main_loads_then_shows_the_title() {
+	public void Boot_climbs_the_bar_while_Main_loads_then_shows_the_title() {
 		Play.Start ("Loading");
 		Slider bar = Object.FindObjectOfType<Slider> ();
 		List<float> values = new List<float> ();
@@ -26,7 +26,7 @@ public class GameJobs {
 	}
 
 	[Fact]
-	public void J2_Title_plays_its_BGM_fades_in_and_Start_and_Credit_open_their_scenes() {
+	public void Title_plays_its_BGM_fades_in_and_Start_and_Credit_open_their_scenes() {
 		Play.Start ("Main");
 		Host.Step ();
 		Assert.True (Play.Fade ().enabled);
@@ -51,7 +51,7 @@ public class GameJobs {
 	}
 
 	[Fact]
-	public void J3_Credit_Back_fades_removes_the_enemies_and_opens_the_title() {
+	public void Credit_Back_fades_removes_the_enemies_and_opens_the_title() {
 		Play.Start ("Credit");
 		Host.Idle ();
 		Unit enemy = UnitManager.Create (Unit.uParty.Enemy, "ハッター", 0, 0);
@@ -66,7 +66,7 @@ public class GameJobs {
 	}
 
 	[Fact]
-	public void J4_A_new_game_builds_floor_1_around_the_player() {
+	public void A_new_game_builds_floor_1_around_the_player() {
 		Unit player = Play.Game (false);
 		Assert.Single (Object.FindObjectsOfType<GameManager> ());
 		Assert.Equal (140, Object.FindObjectsOfType<Tile> ().Length);
@@ -85,7 +85,7 @@ public class GameJobs {
 	}
 
 	[Fact]
-	public void J5_Arrow_and_numpad_keys_move_one_tile_for_1_HP_and_walls_border_and_units_block() {
+	public void Arrow_and_numpad_keys_move_one_tile_for_1_HP_and_walls_border_and_units_block() {
 		Unit player = Play.Game ();
 		Play.Arrow ("Horizontal", 1);
 		Assert.Equal (new Vector2 (1, 0), Play.At (player));
@@ -109,7 +109,7 @@ public class GameJobs {
 	}
 
 	[Fact]
-	public void J6_Stepping_toward_an_enemy_attacks_it_until_it_blinks_and_is_gone() {
+	public void Stepping_toward_an_enemy_attacks_it_until_it_blinks_and_is_gone() {
 		Unit player = Play.Game ();
 		Unit enemy = Play.Enemy ("ハッター", 1, 0);
 		Host.Hold ("Horizontal", 1);
@@ -127,7 +127,7 @@ public class GameJobs {
 	}
 
 	[Fact]
-	public void J7_Enemies_take_two_rounds_moving_toward_the_player_and_attacking_in_line() {
+	public void Enemies_take_two_rounds_moving_toward_the_player_and_attacking_in_line() {
 		Unit player = Play.Game ();
 		player.Level = 3;
 		player.HP = 25;
@@ -143,7 +143,7 @@ public class GameJobs {
 	}
 
 	[Fact]
-	public void J8_Food_heals_20_up_to_MaxHP_for_the_player_and_for_an_enemy() {
+	public void Food_heals_20_up_to_MaxHP_for_the_player_and_for_an_enemy() {
 		Unit player = Play.Game ();
 		player.Level = 3;
 		player.HP = 3;
@@ -167,7 +167,7 @@ public class GameJobs {
 	}
 
 	[Fact]
-	public void J9_The_exit_leads_to_the_next_floor_keeping_the_player() {
+	public void The_exit_leads_to_the_next_floor_keeping_the_player() {
 		Unit player = Play.Game ();
 		player.Move (10, 7, false);
 		Play.Arrow ("Horizontal", 1);
@@ -186,7 +186,7 @@ public class GameJobs {
 	}
 
 	[Fact]
-	public void J10_At_0_HP_the_game_is_over_and_ReStart_or_Exit_follow() {
+	public void At_0_HP_the_game_is_over_and_ReStart_or_Exit_follow() {
 		Unit player = Play.Game ();
 		player.HP = 1;
 		Play.Arrow ("Horizontal", 1);
@@ -214,7 +214,7 @@ public class GameJobs {
 	}
 
 	[Fact]
-	public void J11_The_HUD_shows_HP_every_frame() {
+	public void The_HUD_shows_HP_every_frame() {
 		Unit player = Play.Game ();
 		player.HP = 6;
 		Host.Step ();
